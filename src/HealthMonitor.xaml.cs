@@ -234,7 +234,7 @@ namespace Dortanex.Mobile
             }
         }
 
-        public async void OnAddClick()
+        public async void OnAddClick(object sender, EventArgs e)
         {
             await Navigation.PushAsync(new ServerSetup
             {

@@ -93,8 +93,10 @@ namespace Dortanex.Mobile
 
         }
         // Button event handlers
-        void OnLogsClicked(object sender, EventArgs e)
+        async void OnLogsClicked(object sender, EventArgs e)
         {
+            var logs = await App.Services.StatusService.GetLogs(currentServer);
+            await Navigation.PushAsync(new ResponseViewer(logs));
         }
         async void OnRawResponseClick(object sender, EventArgs e)
         {

@@ -11,15 +11,14 @@ namespace Dortanex.Mobile.Common
         public string ServerPort { get; set; }
         public string ApplicationSuffix { get; set; }
         /// <summary>
-        /// Always inserts a slash before ApplicationSuffix, so a suffix like "/Catalog" produces a
-        /// double slash.
+        /// Joins ApplicationSuffix as given; it carries its own leading slash, such as "/Catalog".
         /// </summary>
         public string FullUri
         {
             get
             {
                 // Uses plain http; a null port gives "host:" with nothing after the colon.
-                return "http://" + ServerUri + ":" + ServerPort + "/" + ApplicationSuffix;
+                return "http://" + ServerUri + ":" + ServerPort + ApplicationSuffix;
             }
            
         }

@@ -172,6 +172,28 @@ namespace Dortanex.Mobile.Services
             }
         }
 
+        public async Task<string> GetLogs(ServerDTO server)
+        {
+            var url = server.FullUri + "/api/status/logs";
+            var uri = new Uri(url);
+            try
+            {
+                var response = await client.GetAsync(uri);
+                if (response.IsSuccessStatusCode)
+                {
+                    return await response.Content.ReadAsStringAsync();
+                }
+                else
+                {
+                    return "Unreachable: " + response.StatusCode;
+                }
+            }
+            catch (Exception ex)
+            {
+                return ex.Message;
+            }
+        }
+
         /// <summary>
         /// Returns the suffix typed as object; concatenation calls ToString on it.
         /// </summary>
