@@ -35,8 +35,9 @@ namespace Dortanex.Mobile.Tests
                     catch (Exception) { return; }
                     var path = context.Request.Url.AbsolutePath;
                     lock (paths) paths.Add(path);
-                    context.Response.StatusCode = answers.ContainsKey(path) ? 200 : 404;
-                    var body = Encoding.UTF8.GetBytes(answers.ContainsKey(path) ? answers[path] : "");
+                    var found = answers.TryGetValue(path, out var answer);
+                    context.Response.StatusCode = found ? 200 : 404;
+                    var body = Encoding.UTF8.GetBytes(found ? answer : "");
                     context.Response.OutputStream.Write(body, 0, body.Length);
                     context.Response.Close();
                 }

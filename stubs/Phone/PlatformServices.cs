@@ -71,7 +71,7 @@ namespace Dortanex.Mobile.Phone
     {
         public string GetLocalFilePath(string filename)
         {
-            var folder = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create);
+            var folder = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
             Directory.CreateDirectory(folder);
             return Path.Combine(folder, filename);
         }
