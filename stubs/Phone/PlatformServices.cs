@@ -71,8 +71,7 @@ namespace Dortanex.Mobile.Phone
     {
         public string GetLocalFilePath(string filename)
         {
-            var folder = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
-            Directory.CreateDirectory(folder);
+            var folder = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create);
             return Path.Combine(folder, filename);
         }
     }
