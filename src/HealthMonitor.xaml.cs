@@ -16,6 +16,8 @@ namespace Dortanex.Mobile
         /// </summary>
         private Image[] healthIcons = new Image[99];
 
+        private CancellationTokenSource source;
+
         public HealthMonitor()
         {
             InitializeComponent();
@@ -43,10 +45,16 @@ namespace Dortanex.Mobile
             await Poller(servers);
         }
 
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            source?.Cancel();
+        }
+
         /// <summary>
         /// Starts a long-running background loop that reloads the servers every 30 seconds, polls
-        /// each enabled one and redraws the list; returns at once when no servers exist, so an
-        /// empty list is never polled.
+        /// each enabled one and redraws the list, until the page disappears or the next loop starts;
+        /// returns at once when no servers exist, so an empty list is never polled.
         /// </summary>
         private async Task Poller(System.Collections.Generic.List<ServerDTO> servers)
         {
@@ -55,10 +63,11 @@ namespace Dortanex.Mobile
                 return;
             }
 
-            var source = new CancellationTokenSource();
+            source?.Cancel();
+            source = new CancellationTokenSource();
             var token = source.Token;
 
-            // The loop runs on a dedicated thread, so blocking on .Result and Thread.Sleep do not
+            // The loop runs on a dedicated thread, so blocking on .Result and on the wait do not
             // hold up the UI; only RenderServers touches the page, and it marshals to the main
             // thread.
             Task.Factory.StartNew(() =>
@@ -101,9 +110,9 @@ namespace Dortanex.Mobile
                     }
 
                     RenderServers(servers);
-                    // Sleeps after rendering, so the first poll result appears without the 30
-                    // second wait.
-                    Thread.Sleep(30000);
+                    // Waits after rendering, so the first poll result appears without the 30
+                    // second wait; a cancel ends the wait.
+                    token.WaitHandle.WaitOne(30000);
                 } while (!token.IsCancellationRequested);
             }, token, TaskCreationOptions.LongRunning, TaskScheduler.Default);
         }

@@ -69,6 +69,8 @@ namespace Dortanex.Mobile
                 }
                 else
                 {
+                    this.Error.IsVisible = false;
+                    this.ErrorReason.IsVisible = false;
                     this.Version.Text = @"Version : " + @service.Version;
                     this.DatastoreStatus.Text = @"Status : " + @service.Status;
                     this.DateImported.Text = @"DateImported : " + @service.DateImported;

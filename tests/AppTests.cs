@@ -14,7 +14,7 @@ namespace Dortanex.Mobile.Tests
     /// <summary>
     /// Drives the app's own pages on the phone stand-in, one job a test, then the rules they rest on.
     /// </summary>
-    public class AppTests
+    public class AppTests : IDisposable
     {
         const string SysInfo = "{ \"CPUUsage\": \"12 %\", \"RamAvailable\": \"900 MB\", \"RamUsage\": \"100 MB\", "
             + "\"DriveInfo\": { \"Name\": \"/data\", \"TotalSize\": \"50 GB\", \"FreeSpace\": \"20 GB\" } }";
@@ -33,6 +33,9 @@ namespace Dortanex.Mobile.Tests
                 App.Services.ServerData.Delete(server).Wait();
             phone.Start();
         }
+
+        // The window closes: its page disappears, so no poller of an earlier test runs on.
+        public void Dispose() => phone.CurrentPage.SendDisappearing();
 
         internal static string Status(string version, bool withDatastoreName = true)
         {
@@ -155,6 +158,14 @@ namespace Dortanex.Mobile.Tests
                 Until(() => Row(reachable.Id) != null && Icon(reachable.Id, 2) == "status_active_icon.png");
                 Assert.Equal("status_inactive_icon.png", Icon(unreachable.Id, 2));
                 Assert.Equal("status_disabled_icon.png", Icon(disabled.Id, 2));
+
+                // Hidden past the 30 second wait, the monitor polls no more; shown again, it polls.
+                var polls = up.Paths.Count;
+                phone.Tap((View)Row(reachable.Id).Children[3]);
+                phone.MainThread.RunUntil(() => false, TimeSpan.FromSeconds(31));
+                Assert.Equal(polls, up.Paths.Count);
+                Do("back");
+                Until(() => up.Paths.Count > polls);
             }
         }
 
