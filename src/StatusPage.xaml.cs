@@ -52,7 +52,7 @@ namespace Dortanex.Mobile
             else
             {
                 // Adapt feedback to user
-                var service = await App.Services.StatusService.GetStatus(currentServer);
+                var status = await App.Services.StatusService.GetStatus(currentServer);
 
                 // The name and type come from the stored server rather than the response, so they
                 // are set even when retrieval fails.
@@ -60,34 +60,34 @@ namespace Dortanex.Mobile
                 Type.Text = @"Server Type : " + currentServer.Type;
                 // On an error, only the error labels are shown and the version and datastore
                 // labels stay empty.
-                if (service.StatusError.HasError)
+                if (status.StatusError.HasError)
                 {
                     this.Error.IsVisible = true;
                     this.ErrorReason.IsVisible = true;
                     this.Error.Text = "Error : Unable to retrieve Status information";
-                    this.ErrorReason.Text = @"Error Description : " + service.StatusError.ErrorMessage;
+                    this.ErrorReason.Text = @"Error Description : " + status.StatusError.ErrorMessage;
                 }
                 else
                 {
                     this.Error.IsVisible = false;
                     this.ErrorReason.IsVisible = false;
-                    this.Version.Text = @"Version : " + @service.Version;
-                    this.DatastoreStatus.Text = @"Status : " + @service.Status;
-                    this.DateImported.Text = @"DateImported : " + @service.DateImported;
-                    this.DateExtracted.Text = "DateExtracted : " + @service.DateExtracted;
-                    this.DatastoreName.Text = "DatastoreName : " + @service.DatastoreName;
+                    this.Version.Text = @"Version : " + status.Version;
+                    this.DatastoreStatus.Text = @"Status : " + status.Status;
+                    this.DateImported.Text = @"DateImported : " + status.DateImported;
+                    this.DateExtracted.Text = "DateExtracted : " + status.DateExtracted;
+                    this.DatastoreName.Text = "DatastoreName : " + status.DatastoreName;
 
                     // The CPU, memory and disk labels are filled only when the version string
                     // contains "3.0.0." and SysInfo is present; otherwise they keep their empty
                     // text from the XAML.
-                    if (service.Version.Contains("3.0.0.") && service.SysInfo != null)
+                    if (status.Version.Contains("3.0.0.") && status.SysInfo != null)
                     {
-                        this.CPUUsage.Text = "CPU Usage : " + service.SysInfo.CPUUsage;
-                        this.AvailableRAM.Text = "Available RAM : " + service.SysInfo.AvailableRAM;
-                        this.CommittedRAM.Text = "Committed RAM : " + service.SysInfo.CommittedRAM;
-                        this.DiskName.Text = "Deployed to disk : " + service.SysInfo.DriveInfo.Drive;
-                        this.AvailableDiskSpace.Text = "Available Disk Space : " + service.SysInfo.DriveInfo.AvailableSpace;
-                        this.TotalDiskSpace.Text = "Total Disk Space : " + service.SysInfo.DriveInfo.TotalSize;
+                        this.CPUUsage.Text = "CPU Usage : " + status.SysInfo.CPUUsage;
+                        this.AvailableRAM.Text = "Available RAM : " + status.SysInfo.AvailableRAM;
+                        this.CommittedRAM.Text = "Committed RAM : " + status.SysInfo.CommittedRAM;
+                        this.DiskName.Text = "Deployed to disk : " + status.SysInfo.DriveInfo.Drive;
+                        this.AvailableDiskSpace.Text = "Available Disk Space : " + status.SysInfo.DriveInfo.AvailableSpace;
+                        this.TotalDiskSpace.Text = "Total Disk Space : " + status.SysInfo.DriveInfo.TotalSize;
                     }
                 }
             }
@@ -104,8 +104,8 @@ namespace Dortanex.Mobile
         {
             // This fetches the status again rather than reusing the one from OnAppearing, so the
             // raw content shown can differ from the values on the page.
-            var service = await App.Services.StatusService.GetStatus(currentServer);
-            await Navigation.PushAsync(new ResponseViewer(service.Content));
+            var status = await App.Services.StatusService.GetStatus(currentServer);
+            await Navigation.PushAsync(new ResponseViewer(status.Content));
         }
 
     }
