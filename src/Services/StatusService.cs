@@ -115,14 +115,14 @@ namespace Dortanex.Mobile.Services
             content.TryGetValue("DatastoreStatus", out DatastoreStatus);
 
             JToken DateImported = content.SelectToken("CatalogDetails.DateImported");
-            JToken DataName = content.SelectToken("CatalogDetails.DatastoreName");
+            JToken DatastoreName = content.SelectToken("CatalogDetails.DatastoreName");
             JToken DateExtracted = content.SelectToken("CatalogDetails.DateExtracted");
      
 
             status.Version = Version.ToString();
             status.Status = DatastoreStatus.ToString();
             status.DateImported = DateImported.ToString();
-            status.DatastoreName = DataName.ToString();
+            status.DatastoreName = DatastoreName.ToString();
             status.DateExtracted = DateExtracted.ToString();
             status.Content = content.ToString();
 
@@ -194,10 +194,7 @@ namespace Dortanex.Mobile.Services
             }
         }
 
-        /// <summary>
-        /// Returns the suffix typed as object; concatenation calls ToString on it.
-        /// </summary>
-        private object GetSuffix(string type)
+        private string GetSuffix(string type)
         {
             var result = string.Empty;
             switch (type)
