@@ -8,7 +8,7 @@ namespace Dortanex.Mobile.Common
     /// </summary>
     public static class Products
     {
-        public const string Index0 = "Select a product";
+        public const string Placeholder = "Select a product";
         public const string Catalog = "Catalog";
         public const string CatalogServices = "Catalog Services";
         public const string CPQ = "Configure Price Quote";
@@ -16,11 +16,11 @@ namespace Dortanex.Mobile.Common
         public const string SMP = "SMP";
 
         /// <summary>
-        /// Index0 comes first as the placeholder entry ahead of the real types.
+        /// Placeholder comes first, ahead of the real types.
         /// </summary>
         public static List<string> Types = new List<string>
         {
-            Index0,
+            Placeholder,
             Catalog,
             CatalogServices,
             CPQ,
