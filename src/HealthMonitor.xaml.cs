@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
 using Dortanex.Mobile.Common;
@@ -56,7 +57,7 @@ namespace Dortanex.Mobile
         /// each enabled one and redraws the list, until the page disappears or the next loop starts;
         /// returns at once when no servers exist, so an empty list is never polled.
         /// </summary>
-        private async Task Poller(System.Collections.Generic.List<ServerDTO> servers)
+        private async Task Poller(List<ServerDTO> servers)
         {
             if (servers.Count == 0)
             {
@@ -87,7 +88,7 @@ namespace Dortanex.Mobile
                         // the dummy status call.
                         if (server.Id == 99999)
                         {
-                            var dummy = svc.GetDummyStatus().Result;
+                            svc.GetDummyStatus().Wait();
                             server.IsActive = true;
                         }
 
@@ -121,7 +122,7 @@ namespace Dortanex.Mobile
         /// Rebuilds every row from scratch on the main thread, since it is called from both
         /// OnAppearing and the background poller.
         /// </summary>
-        private void RenderServers(System.Collections.Generic.List<ServerDTO> servers)
+        private void RenderServers(List<ServerDTO> servers)
         {
             Device.BeginInvokeOnMainThread(() =>
             {
@@ -196,19 +197,19 @@ namespace Dortanex.Mobile
         {
             if (!server.IsEnabled)
             {
-                healthIcons[index].Source = FileImageSource.FromFile($"status_disabled_icon.png");
+                healthIcons[index].Source = FileImageSource.FromFile("status_disabled_icon.png");
                 return;
             }
 
             if (server.IsEnabled && server.IsActive)
             {
-                healthIcons[index].Source = FileImageSource.FromFile($"status_active_icon.png");
+                healthIcons[index].Source = FileImageSource.FromFile("status_active_icon.png");
                 return;
             }
 
             if (server.IsEnabled && !server.IsActive)
             {
-                healthIcons[index].Source = FileImageSource.FromFile($"status_inactive_icon.png");
+                healthIcons[index].Source = FileImageSource.FromFile("status_inactive_icon.png");
                 return;
             }
         }
@@ -223,23 +224,23 @@ namespace Dortanex.Mobile
             switch (type)
             {
                 case "Catalog Services":
-                    return FileImageSource.FromFile($"cs_icon.png");
+                    return FileImageSource.FromFile("cs_icon.png");
 
                 case "Configure Price Quote":
-                    return FileImageSource.FromFile($"cpq_icon.png");
+                    return FileImageSource.FromFile("cpq_icon.png");
 
                 case "Catalog":
-                    return FileImageSource.FromFile($"catalog_icon.png");
+                    return FileImageSource.FromFile("catalog_icon.png");
 
                 case "SMP":
-                    return FileImageSource.FromFile($"provisioning_icon.png");
+                    return FileImageSource.FromFile("provisioning_icon.png");
 
                 case "Order Management":
-                    return FileImageSource.FromFile($"om_icon.png");
+                    return FileImageSource.FromFile("om_icon.png");
 
                 default:
                     // Unknown or null product types fall back to the Catalog Services icon.
-                    return FileImageSource.FromFile($"cs_icon.png");
+                    return FileImageSource.FromFile("cs_icon.png");
             }
         }
 

@@ -34,7 +34,7 @@ namespace Dortanex.Mobile
             var server = (ServerDTO)BindingContext;
             // The server is deleted only when the user answers Yes; answering No keeps the page
             // open.
-            if (await DisplayAlert("Delete Server", $"Are you sure you wish to remove {server.ServerName}?", "Yes", "No") == true)
+            if (await DisplayAlert("Delete Server", $"Are you sure you wish to remove {server.ServerName}?", "Yes", "No"))
             {
                 await App.Services.ServerData.Delete(server);
                 await Navigation.PopAsync();
